@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using Microsoft.DirectX;
 using System.Windows.Forms;
-using Microsoft.DirectX.Direct3D;
 
 namespace Program {
     /// <summary>
