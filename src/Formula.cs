@@ -96,13 +96,14 @@ namespace Program {
                                                 c.A1 = found;
                                             else {
                                                 Core.LogLine("format error: invalid index");
-                                                // This skips the rest of the binding but leaves the
-                                                // navigator on the attribute, so the following
-                                                // MoveToNext runs from the attribute node.
+                                                // Skips the rest of the binding; the navigator goes
+                                                // back to the element first, so the loop's
+                                                // MoveToNext reaches the next sibling.
+                                                n.MoveToParent();
                                                 continue;
                                             }
                                             n.MoveToParent();
-                                        } else Core.LogLine("format error: attribute p not found");
+                                        } else Core.LogLine("format error: attribute a not found");
 
                                         if (n.MoveToAttribute("b", "")) {
                                             Atom found;
@@ -110,10 +111,11 @@ namespace Program {
                                                 c.A2 = found;
                                             else {
                                                 Core.LogLine("format error: invalid index");
+                                                n.MoveToParent();
                                                 continue;
                                             }
                                             n.MoveToParent();
-                                        } else Core.LogLine("format error: attribute p not found");
+                                        } else Core.LogLine("format error: attribute b not found");
 
                                         // Each repeated binding element for the same pair raises
                                         // the bond order instead of adding a second connection;

@@ -92,5 +92,15 @@ namespace Program.Tests {
 
             Assert.Equal("C", Assert.Single(f.Atoms).Element);
         }
+
+        [Fact]
+        public void ABindingWithAnUnknownIndexIsSkippedAndTheRestLoads() {
+            Formula f = Load("<formula><atom i='0' p='6'/><atom i='1' p='8'/><binding a='0' b='5'/>"
+                + "<binding a='0' b='1'/><atom i='2' p='1'/></formula>");
+
+            Assert.Equal(3, f.Atoms.Count);
+            Connection c = Assert.Single(f.Connections);
+            Assert.Same(f.Atoms[1], c.A2);
+        }
     }
 }
