@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Drawing;
+using System.Globalization;
 
 namespace Program {
     /// <summary>
@@ -46,7 +47,7 @@ namespace Program {
         /// </summary>
         public static Element FindByAbbreviation(string a) {
             foreach (Element E in Elements) {
-                if (E.Abbreviation.Equals(a, StringComparison.OrdinalIgnoreCase))
+                if (string.Equals(E.Abbreviation, a, StringComparison.OrdinalIgnoreCase))
                     return E;
             }
             throw new Exception("Element nicht gefunden");
@@ -58,21 +59,21 @@ namespace Program {
         /// </summary>
         public static Element Find(string s) {
             foreach (Element E in Elements) {
-                if (E.Abbreviation.Equals(s, StringComparison.OrdinalIgnoreCase))
+                if (string.Equals(E.Abbreviation, s, StringComparison.OrdinalIgnoreCase))
                     return E;
             }
 
-            // Starts at 1 because the placeholder at index 0 has no Name, and calling Equals on it
-            // would throw.
+            // Starts at 1 because the placeholder at index 0 has no Name; the slot of a short line
+            // has none either.
             for (int i = 1; i < Elements.Length; i++) {
                 Element E = Elements[i];
-                if (E.Name.Equals(s, StringComparison.OrdinalIgnoreCase))
+                if (string.Equals(E.Name, s, StringComparison.OrdinalIgnoreCase))
                     return E;
             }
 
             for (int i = 1; i < Elements.Length; i++) {
                 Element E = Elements[i];
-                if (E.Name.StartsWith(s, StringComparison.OrdinalIgnoreCase))
+                if (E.Name != null && E.Name.StartsWith(s, StringComparison.OrdinalIgnoreCase))
                     return E;
             }
             throw new Exception("Element nicht gefunden");
@@ -98,11 +99,11 @@ namespace Program {
                         Elements[i + 1].Protons = int.Parse(B[0]);
                         // Protons must be assigned before Mass, because the Mass setter subtracts
                         // Protons to get Neutrons.
-                        Elements[i + 1].Mass = double.Parse(B[1]);
+                        Elements[i + 1].Mass = double.Parse(B[1], CultureInfo.InvariantCulture);
                         Elements[i + 1].Abbreviation = B[2];
                         Elements[i + 1].Name = B[3];
-                        Elements[i + 1].EN = double.Parse(B[4]);
-                        Elements[i + 1].Radius = double.Parse(B[5]);
+                        Elements[i + 1].EN = double.Parse(B[4], CultureInfo.InvariantCulture);
+                        Elements[i + 1].Radius = double.Parse(B[5], CultureInfo.InvariantCulture);
                         Elements[i + 1].Group = int.Parse(B[6]);
                         Elements[i + 1].Row = int.Parse(B[7]);
                         if (B.Length > 8)

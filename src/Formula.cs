@@ -103,7 +103,10 @@ namespace Program {
                                                 continue;
                                             }
                                             n.MoveToParent();
-                                        } else Core.LogLine("format error: attribute a not found");
+                                        } else {
+                                            Core.LogLine("format error: attribute a not found");
+                                            continue;
+                                        }
 
                                         if (n.MoveToAttribute("b", "")) {
                                             Atom found;
@@ -115,7 +118,10 @@ namespace Program {
                                                 continue;
                                             }
                                             n.MoveToParent();
-                                        } else Core.LogLine("format error: attribute b not found");
+                                        } else {
+                                            Core.LogLine("format error: attribute b not found");
+                                            continue;
+                                        }
 
                                         // Each repeated binding element for the same pair raises
                                         // the bond order instead of adding a second connection;
@@ -149,10 +155,11 @@ namespace Program {
 
             for (int i = 0; i < Atoms.Count; i++) {
                 Atom a = Atoms[i];
-                // Atoms whose p was missing or out of range keep Protons 0 and are dropped here,
-                // so no atom refers to the placeholder element.
+                // Atoms whose p was missing or out of range keep Protons 0 and are dropped here
+                // with their bindings, so no atom refers to the placeholder element.
                 if (a.Protons <= 0) {
                     Atoms.RemoveAt(i);
+                    Connections.RemoveAll(c => c.A1 == a || c.A2 == a);
                     i--;
                 }
             }
@@ -228,7 +235,9 @@ namespace Program {
         }
 
         public void SaveToXml(string file_name) {
-            SaveToXml(XmlWriter.Create(file_name), false);
+            using (XmlWriter w = XmlWriter.Create(file_name)) {
+                SaveToXml(w, false);
+            }
         }
     }
 }

@@ -31,6 +31,14 @@ namespace Program {
         /// Pens and fonts scale with zoom, so they have to be rebuilt whenever zoom changes.
         /// </summary>
         private void createFonts() {
+            if (ElementFont != null) {
+                ElementFont.Dispose();
+                ElementFontC.Dispose();
+                ConnectionPen.Dispose();
+                ConnectionPenDouble.Dispose();
+                ConnectionPenTriple.Dispose();
+                NoBindingMarkPen.Dispose();
+            }
             ElementFont = new Font("Arial", 32 * zoom, GraphicsUnit.Pixel);
             ElementFontC = new Font("Arial", ElementFont.Size * cFontMul, GraphicsUnit.Pixel);
             this.ConnectionPen = new Pen(System.Drawing.Color.Black, zoom);

@@ -95,9 +95,10 @@ namespace Program {
             using (SaveFileDialog d = new SaveFileDialog()) {
                 d.Filter = "Formula (*.xml)|*.xml";
                 if (d.ShowDialog(this) == DialogResult.OK) {
-                    if (selectedOnly)
-                        formula.SaveToXml(XmlWriter.Create(d.FileName), true);
-                    else
+                    if (selectedOnly) {
+                        using (XmlWriter w = XmlWriter.Create(d.FileName))
+                            formula.SaveToXml(w, true);
+                    } else
                         formula.SaveToXml(d.FileName);
                 }
             }

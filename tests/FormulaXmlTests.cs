@@ -88,15 +88,17 @@ namespace Program.Tests {
 
         [Fact]
         public void AnAtomWithAnInvalidAtomicNumberIsDropped() {
-            Formula f = Load("<formula><atom i='0' p='0'/><atom i='1' p='999'/><atom i='2' p='6'/></formula>");
+            Formula f = Load("<formula><atom i='0' p='0'/><atom i='1' p='999'/><atom i='2' p='6'/>"
+                + "<binding a='0' b='2'/></formula>");
 
             Assert.Equal("C", Assert.Single(f.Atoms).Element);
+            Assert.Empty(f.Connections);
         }
 
         [Fact]
-        public void ABindingWithAnUnknownIndexIsSkippedAndTheRestLoads() {
+        public void ABindingWithAnUnknownOrMissingIndexIsSkippedAndTheRestLoads() {
             Formula f = Load("<formula><atom i='0' p='6'/><atom i='1' p='8'/><binding a='0' b='5'/>"
-                + "<binding a='0' b='1'/><atom i='2' p='1'/></formula>");
+                + "<binding b='1'/><binding a='0' b='1'/><atom i='2' p='1'/></formula>");
 
             Assert.Equal(3, f.Atoms.Count);
             Connection c = Assert.Single(f.Connections);

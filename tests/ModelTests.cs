@@ -1,5 +1,10 @@
 using System;
+using System.Globalization;
+using System.Threading;
 using Xunit;
+
+// One test reloads the element table, which the others read.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Program.Tests {
     public class ModelTests {
@@ -10,6 +15,16 @@ namespace Program.Tests {
                 Assert.Equal(i, Element.Elements[i].Protons);
                 Assert.False(string.IsNullOrEmpty(Element.Elements[i].Abbreviation));
             }
+
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            try {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                typeof(Element).TypeInitializer.Invoke(null, null);
+            } finally {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+            Assert.Equal(12.011, Element.Elements[6].Mass, 6);
+            Assert.Equal(2.55, Element.Elements[6].EN, 6);
         }
 
         [Fact]
