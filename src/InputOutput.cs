@@ -116,13 +116,11 @@ namespace Program {
         /// offset (10,0), pixel (40,0) maps to (10,0).
         /// </summary>
         public PointF PointFromScreen(Point p) {
-            PointF P = (PointF)p;
-            return new PointF(P.X / zoom - offset.X, P.Y / zoom - offset.Y);
+            return new PointF(p.X / zoom - offset.X, p.Y / zoom - offset.Y);
         }
 
         public PointF PointFromScreen(PointF p) {
-            PointF P = (PointF)p;
-            return new PointF(P.X / zoom - offset.X, P.Y / zoom - offset.Y);
+            return new PointF(p.X / zoom - offset.X, p.Y / zoom - offset.Y);
         }
 
         public RectangleF RectFromScreen(RectangleF p) {
@@ -367,7 +365,7 @@ namespace Program {
                 p.X -= dif.X * a1.tmpMeasuredSize.X;
                 p.Y -= dif.Y * a1.tmpMeasuredSize.Y;
                 p2.X += dif.X * a2.tmpMeasuredSize.X;
-                p2.Y += dif.Y * a2.tmpMeasuredSize.Y; ;
+                p2.Y += dif.Y * a2.tmpMeasuredSize.Y;
 
                 for (int i = 0; i < C.Count; i++) {
                     a1.tmpBoundAtoms.Add(a2);
