@@ -109,9 +109,9 @@ namespace Program {
             // The charge is kept across a change of element: a C with charge +1 that becomes N
             // keeps charge +1, because Electrons is recomputed.
             set {
-                int l = Ladung;
+                int charge = Ladung;
                 Protons = Program.Element.FindByAbbreviation(value).Protons;
-                Ladung = l;
+                Ladung = charge;
             }
         }
 

@@ -85,33 +85,33 @@ namespace Program {
         static Element() {
             try {
                 Core.LogLine("Parsing Config/Elements.txt");
-                string[] ss = Properties.Resources.Elements.Split('\n');
+                string[] lines = Properties.Resources.Elements.Split('\n');
                 // One extra slot for the placeholder, so line i of the text lands at index i + 1.
-                Elements = new Element[ss.Length + 1];
+                Elements = new Element[lines.Length + 1];
                 Elements[0] = new Element();
                 Elements[0].Abbreviation = "#0";
-                for (int i = 0; i < ss.Length; i++) {
-                    string[] B = ss[i].Split(" \t\n".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                for (int i = 0; i < lines.Length; i++) {
+                    string[] fields = lines[i].Split(" \t\n".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
                     Elements[i + 1] = new Element();
                     // Lines with fewer than eight fields still take a slot, which keeps later
                     // lines at their atomic number, but the slot is left with default values.
-                    if (B.Length > 7) {
-                        Elements[i + 1].Protons = int.Parse(B[0]);
+                    if (fields.Length > 7) {
+                        Elements[i + 1].Protons = int.Parse(fields[0]);
                         // Protons must be assigned before Mass, because the Mass setter subtracts
                         // Protons to get Neutrons.
-                        Elements[i + 1].Mass = double.Parse(B[1], CultureInfo.InvariantCulture);
-                        Elements[i + 1].Abbreviation = B[2];
-                        Elements[i + 1].Name = B[3];
-                        Elements[i + 1].EN = double.Parse(B[4], CultureInfo.InvariantCulture);
-                        Elements[i + 1].Radius = double.Parse(B[5], CultureInfo.InvariantCulture);
-                        Elements[i + 1].Group = int.Parse(B[6]);
-                        Elements[i + 1].Row = int.Parse(B[7]);
-                        if (B.Length > 8)
-                            Elements[i + 1].Color = Color.FromName(B[8].Trim());
+                        Elements[i + 1].Mass = double.Parse(fields[1], CultureInfo.InvariantCulture);
+                        Elements[i + 1].Abbreviation = fields[2];
+                        Elements[i + 1].Name = fields[3];
+                        Elements[i + 1].EN = double.Parse(fields[4], CultureInfo.InvariantCulture);
+                        Elements[i + 1].Radius = double.Parse(fields[5], CultureInfo.InvariantCulture);
+                        Elements[i + 1].Group = int.Parse(fields[6]);
+                        Elements[i + 1].Row = int.Parse(fields[7]);
+                        if (fields.Length > 8)
+                            Elements[i + 1].Color = Color.FromName(fields[8].Trim());
                         else
                             Elements[i + 1].Color = Color.Gray;
                     } else {
-                        Core.LogLine("could not parse line " + i + ": " + ss[i]);
+                        Core.LogLine("could not parse line " + i + ": " + lines[i]);
                     }
                     Core.LogLine("  p:" + Elements[i + 1].Protons + " m:" + Elements[i + 1].Mass + " n:" + Elements[i + 1].Neutrons
                         + " a:" + Elements[i + 1].Abbreviation + " n:" + Elements[i + 1].Name + " en:" + Elements[i + 1].EN + " radius:" + Elements[i + 1].Radius + " c:" + Elements[i + 1].Color);

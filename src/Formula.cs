@@ -126,15 +126,15 @@ namespace Program {
                                         // Each repeated binding element for the same pair raises
                                         // the bond order instead of adding a second connection;
                                         // the direction of the pair does not matter.
-                                        bool l = false;
+                                        bool merged = false;
                                         foreach (Connection m in Connections) {
                                             if ((m.A1 == c.A1 && m.A2 == c.A2) || (m.A2 == c.A1 && m.A1 == c.A2)) {
                                                 m.Count++;
-                                                l = true;
+                                                merged = true;
                                                 break;
                                             }
                                         }
-                                        if (l)
+                                        if (merged)
                                             break;
 
                                         Connections.Add(c);
@@ -187,12 +187,12 @@ namespace Program {
             w.WriteStartElement("formula");
 
             // Maps each written atom to its index, so bindings can refer to the same numbers.
-            Dictionary<Atom, int> tmp = new Dictionary<Atom, int>();
+            Dictionary<Atom, int> indices = new Dictionary<Atom, int>();
 
             for (int i = 0; i < Atoms.Count; i++) {
                 Atom a = Atoms[i];
                 if (selected_only && !a.Selected) continue;
-                tmp.Add(a, i);
+                indices.Add(a, i);
                 w.WriteStartElement("atom");
 
                 w.WriteAttributeString("i", i.ToString());
@@ -208,12 +208,12 @@ namespace Program {
             }
 
             foreach (Connection C in Connections) {
-                // With selected_only, a bond is written only if both ends are selected, so tmp
+                // With selected_only, a bond is written only if both ends are selected, so indices
                 // always holds both atoms.
                 if (selected_only && (!C.A1.Selected || !C.A2.Selected)) continue;
 
-                int i1 = tmp[C.A1];
-                int i2 = tmp[C.A2];
+                int i1 = indices[C.A1];
+                int i2 = indices[C.A2];
 
                 // The bond order is written as that many repeated binding elements, which the
                 // loader merges back into Count.
